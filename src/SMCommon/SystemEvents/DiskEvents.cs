@@ -3,7 +3,6 @@ using System.IO;
 using System.Management;
 using System.Threading;
 using System.Windows;
-using SMCommon.EventToasters;
 using talnenia.Common;
 
 namespace SMCommon.SystemEvents

@@ -124,6 +124,22 @@ namespace talnenia.Common
 
         public string Language
         {
+            get
+            {
+                return this.GetProperty("en");
+            }
+            set
+            {
+                this.SetProperty(value);
+            }
+        }
+
+        public string CountryCode
+        {
+            get
+            {
+                return this.GetProperty(string.Empty);
+            }
             set
             {
                 this.SetProperty(value);

@@ -76,5 +76,23 @@ namespace talnenia.Common
         /// </summary>
         public static char[] EventMessagesDelimiter = "\b".ToCharArray(); // Backspace
         public static char[] EventMessageDelimiter = "|".ToCharArray(); // '|'
+
+        /// <summary>
+        /// The product whose ids stand in when no product is active.
+        /// </summary>
+        public static string talneniaAppId = SMSTDProductId.ToLower();
+        public static string PostUpdateUrlId = "222";
+
+        public enum ComponentType
+        {
+            SystemMechanic,
+            PrivacyGuardian,
+            MalwareKiller,
+            ByePass,
+            SystemShield,
+            SearchAndRecover,
+            DriveScrubber,
+            SCU
+        }
     }
 }

@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 using System.IO;
 using System.Windows.Input;
 using System.Windows.Controls;
-using TestAutomation;
+using SMCommon.Automation;
 //Needed Interface Libraries
 using Perceive;
 using PerceiveSDK;
@@ -40,7 +40,7 @@ namespace talnenia.Common
 
         private List<TestCase> TestCases = new List<TestCase>();
         private bool TestCasesExecuted = false;
-        private AutomatedTestCase AutoTesting = null;
+        private TestExecutor AutoTesting = null;
 
         private static bool UIInitialized = false;
         private static bool SDKInitialized = false;
@@ -155,7 +155,7 @@ namespace talnenia.Common
                 LoadTestCases();
                 if (TestCases != null && TestCases.Count > 0)
                 {
-                    AutoTesting = new AutomatedTestCase(TestCases, ControlViews);
+                    AutoTesting = new TestExecutor(TestCases, ControlViews);
                     AutoTesting.StartExecuting();
                     TestCasesExecuted = true;
                 }
@@ -522,7 +522,7 @@ namespace talnenia.Common
             // Only the PerceiveSDK assembly is redirected, to the name given by the dependency
             // configuration.
             if (assemblyName.Name == "PerceiveSDK")
-                return Assembly.Load(DependencyCheck.Dependencies.Automation.SDK);
+                return Assembly.Load(talnenia.Common.Properties.PerceiveSDK.SDK);
             
             return null;
         }

@@ -124,7 +124,7 @@ namespace talnenia.Common
             m_so?.Trigger();
         }
 
-        protected virtual T GetProperty<T>(T defValue, [CallerMemberName] string propertyName = null)
+        protected virtual T GetProperty<T>(T defaultValue, [CallerMemberName] string propertyName = null)
         {
             // An empty store rereads the file on every get.
             if ((Items?.Count ?? 0) == 0)
@@ -164,11 +164,11 @@ namespace talnenia.Common
                 {
                 }
                 // Any failed conversion gives the default rather than throwing.
-                return defValue;
+                return defaultValue;
             }
             else
             {
-                return defValue;
+                return defaultValue;
             }
         }
 

@@ -48,6 +48,10 @@ namespace talnenia.Common
 
         public string ProcessedEvents
         {
+            get
+            {
+                return this.GetProperty(string.Empty);
+            }
             set
             {
                 this.SetProperty(value);

@@ -35,6 +35,11 @@ namespace talnenia.Common
         /// </summary>
         public string CreditHideToolExpiryDate = "Credit_HideTool_Expiry_Date";
 
+        // Temp folders, with environment variables that the properties expand on each read.
+        private const string sAllUserTemp = @"%ALLUSERSPROFILE%\Temp";
+        private const string sCommonLocalAppData = @"%LOCALAPPDATA%\Temp";
+        private const string sTempFolder = @"%SystemRoot%\Temp";
+
         public UserData()
             : base(ControllerConstants.SettingsDatabaseName)
         {

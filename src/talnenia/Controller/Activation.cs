@@ -1,18 +1,8 @@
-using talnenia.Common.Converters;
-using talnenia.Common.Helpers;
-using talnenia.Common.Security;
-using talnenia.Common.Static;
 using log4net;
 using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Interop;
 using SMCommon;
-using SMServerProtocol.EventsService;
-using SysMechCS.Common;
-using SysMechCS.Converters;
-using SysMechCS.Helpers;
-using SysMechCSPresenter.Commands;
-using SysMechCSPresenter.ViewModels;
 
 namespace talnenia.Controller
 {

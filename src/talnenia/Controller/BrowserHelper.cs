@@ -94,7 +94,7 @@ namespace talnenia.Controller
         public static bool IsProcessRunning(string processName)
         {
             const string splitKey = ".";
-            int processCount = Process.GetProcessesByName(processName.Split(splitKey.ToCharArray()[0])).Count();
+            int processCount = Process.GetProcessesByName(processName.Split(splitKey.ToCharArray()[0])[0]).Count();
             return processCount > 0;
         }
 

@@ -1,6 +1,5 @@
 using System;
 using talnenia.Common;
-using talnenia.Common.ApplicationConstants;
 using talnenia.EntitlementDefinitions;
 using talnenia.EntitlementDefinitions.Entitlements;
 

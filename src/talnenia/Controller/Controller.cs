@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Timers;
 using Newtonsoft.Json.Linq;
 using talnenia.EntitlementDefinitions;
+using Entitlements = talnenia.EntitlementDefinitions.Entitlements;
 using talnenia.Common;
 
 namespace talnenia.Controller

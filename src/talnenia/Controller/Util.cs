@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;   // Storyboard, DoubleAnimation, et al
 using System.Threading;                 // For Thread.Sleep
 using System.Windows.Threading;         // For DispatcherTimer
-using Microsoft.Win32.TaskScheduler;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

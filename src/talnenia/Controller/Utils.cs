@@ -8,7 +8,6 @@ using System.ServiceProcess;
 using System.Diagnostics;
 using System.Management;
 using talnenia.Common;
-using talnenia.Interfaces;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -778,6 +777,14 @@ namespace talnenia.Controller
                 }
             }
             return hasValue;
+        }
+
+        /// <summary>
+        /// Posts the data and waits for the answer; "" when the post fails.
+        /// </summary>
+        public static string PostToURL(string url, string data, string contentType)
+        {
+            return System.Threading.Tasks.Task.Run(() => CommLayer.PostRequest(url, data, contentType)).Result;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
+using talnenia.Common;
 using talnenia.EntitlementDefinitions;
-using talnenia.EntitlementDefinitions.Client;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Runtime.Serialization.Json;
@@ -16,14 +17,14 @@ namespace talnenia.Controller
     /// Each call encodes the request JSON, posts it to the host plus an API key path, and decodes
     /// the reply.
     /// </summary>
-    class EntitlementClient
+    class LicensingClient
     {
         /// <summary>
         /// Every endpoint is this base plus one of the key constants below, so the base must end
         /// with a slash.
         /// </summary>
-        public const string EntHost = "https://svc.vendor.example/__svc/EntitlementService/api/";
-        public const string RedirectUrl = "https://www.vendor.example/redirect/api/redirect";
+        public static readonly string EntHost = Environment.GetEnvironmentVariable("TALNENIA_LICENSE_URL") ?? "https://svc.vendor.example/__svc/EntitlementService/api/";
+        public static readonly string RedirectUrl = Environment.GetEnvironmentVariable("TALNENIA_REDIRECT_URL") ?? "https://www.vendor.example/redirect/api/redirect";
 
         // Today Client is initialized with the other Entitlements so we are re-using an important end-point
         private const string InitEntiltments = "INIT_ENTITLEMENTS_API_KEY";   // Initialize Entitlements
@@ -31,6 +32,32 @@ namespace talnenia.Controller
         private const string ActivateSN_URL = "ACTIVATE_SERIAL_NUMBER_API_KEY";    // user ActivateSerialNumberTest.    THIS IS PRODUCTION APIKEY  
         private const string ActivateTrial_URL = "ACTIVATE_TRIAL_API_KEY";    // user ActivateSerialNumberTest.    THIS IS PRODUCTION APIKEY  
         private const string ValidateLicense_URL = "VALIDATE_LICENSE_API_KEY";    // FOR VALIDATING ENTITLEMENTS FOR UPDATING PAY WALL
+
+        internal string Validate(List<ValidateRequests> requests)
+        {
+            return ValidateLicense(JObject.FromObject(new { Requests = requests }));
+        }
+
+        /// <summary>
+        /// An activation with an empty licence key is the trial.
+        /// </summary>
+        internal string Activate(ActivateRequests request)
+        {
+            return string.IsNullOrEmpty(request.LicenseKey) ? ActivateTrial(JObject.FromObject(request)) : ActivateLicense(JObject.FromObject(request));
+        }
+
+        internal string Initialize(InitilizeRequest request)
+        {
+            return InitializeEntitlements(JObject.FromObject(request));
+        }
+
+        /// <summary>
+        /// The service has no deactivation call: the licences kept on this machine are removed.
+        /// </summary>
+        internal void Deactivate()
+        {
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(ApplicationConstants.EntitlementRootPath, false);
+        }
 
         /// <summary>
         /// Process Validate Entitlement API request payload & call API end-point 
