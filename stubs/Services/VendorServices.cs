@@ -30,6 +30,11 @@ namespace talnenia.VendorServices
 
         public string BaseUrl { get; }
 
+        /// <summary>
+        /// The path of every request served, in order.
+        /// </summary>
+        public List<string> Served { get; } = new List<string>();
+
         public VendorServices(int port, string folder)
         {
             this.folder = folder;
@@ -82,6 +87,8 @@ namespace talnenia.VendorServices
         private void Serve(HttpListenerContext context)
         {
             string path = context.Request.Url.AbsolutePath.Trim('/');
+            lock (Served)
+                Served.Add(path);
             string body;
             using (var input = context.Request.Headers["Content-Encoding"] == "gzip"
                 ? (Stream)new GZipStream(context.Request.InputStream, CompressionMode.Decompress)

@@ -121,8 +121,37 @@ namespace SMCommon.Automation
         	return null;
 		}
 
+		/// <summary>
+		/// Runs the enabled cases in order on their views: a Command that names an ICommand
+		/// property of the view goes through ExecuteControlCommand, any other through
+		/// ExecuteMethod with the case's ParamType. A failing case is counted and the next runs.
+		/// </summary>
 		void ExecutionThread()
 		{
+			int passed = 0, failed = 0;
+			foreach (TestCase testCase in testCases)
+			{
+				if (!testCase.Enabled)
+					continue;
+				Status = String.Format("Running {0}", testCase.CaseName);
+				try
+				{
+					object aView = GetViewByName(testCase.ViewController);
+					if (aView == null)
+						throw new ArgumentException("View not found: " + testCase.ViewController);
+					if (aView.GetType().GetProperty(testCase.Command)?.PropertyType == typeof(ICommand))
+						ExecuteControlCommand(aView, testCase.Command, testCase.Params);
+					else
+						ExecuteMethod(aView, testCase.Command, testCase.Params, testCase.ParamType);
+					passed++;
+				}
+				catch (Exception e)
+				{
+					failed++;
+					Status = String.Format("Failed {0}: {1}", testCase.CaseName, (e.InnerException ?? e).Message);
+				}
+			}
+			Status = String.Format("Completed: {0} passed, {1} failed", passed, failed);
 		}
 
         public void StopExecuting()

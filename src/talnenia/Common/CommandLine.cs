@@ -155,12 +155,13 @@ namespace talnenia.Common
 
         /// <summary>
         /// Linear search; each entry's own IsCaseSensitive decides whether a given name matches.
+        /// A leading '/' or '-' is not part of the match, so "/Analyze" finds "Analyze".
         /// </summary>
         public Parameter GetParameter(string name)
         {
             foreach (var param in m_params)
             {
-                if (param.Name.Equals(name, param.IsCaseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase))
+                if (param.Name.TrimStart(ArgHeaders.ToCharArray()).Equals(name.TrimStart(ArgHeaders.ToCharArray()), param.IsCaseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase))
                 {
                     return param;
                 }
@@ -210,9 +211,11 @@ namespace talnenia.Common
                     var names = argsItem.Split(new[] { '=' });
                     // The name keeps its leading '/' or '-', so "/x=1" registers under "/x", not
                     // "x".
-                    last = AddParameter(names[0], "", "", "");
-                    last.Value = names[1];
-                    last.IsSpecified = true;
+                    var param = AddParameter(names[0], "", "", "");
+                    param.Value = names[1];
+                    param.IsSpecified = true;
+                    // The value is given, so a bare word after it is not taken as its value.
+                    last = null;
                 }
                 else
                 {
