@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using Xunit;
 
 namespace talnenia.Common.Tests
@@ -16,9 +15,6 @@ namespace talnenia.Common.Tests
 
         public LibraryFixture()
         {
-            // Each settings object keeps a pool thread waiting on its change signal for good, as
-            // in the program; enough threads let the later ones start listening at once.
-            ThreadPool.SetMinThreads(64, 64);
             Kept = Path.Combine(Path.GetTempPath(), "talnenia-tests-" + Guid.NewGuid().ToString("N"));
             Services = new VendorServices.VendorServices(18000 + new Random().Next(2000), Kept);
             foreach (var setting in Services.Environment())

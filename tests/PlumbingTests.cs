@@ -150,6 +150,9 @@ namespace talnenia.Common.Tests
             {
                 sender.Triggered += () => ownRuns++;
                 listener.Triggered += () => received.Set();
+                // Only the other object listens: Mono's named events may miss a waiter that wakes
+                // after the sender's own listener has already reset the signal.
+                sender.Stop();
                 Thread.Sleep(200);
 
                 sender.Trigger();
