@@ -5,7 +5,7 @@ using talnenia.Controller;
 namespace SMCommon
 {
     /// <summary>
-    /// Calls of the vendor's redirect and toaster services, made through CommLayer.
+    /// Calls of the vendor's redirect and toaster services.
     /// </summary>
     public static class API
     {
@@ -17,7 +17,7 @@ namespace SMCommon
         /// </summary>
         public static string GetRedirectURL(string requestJson)
         {
-            return Task.Run(() => CommLayer.PostRequest(LicensingClient.RedirectUrl, requestJson, "application/json")).Result.Trim();
+            return Utils.PostToURL(LicensingClient.RedirectUrl, requestJson, "application/json").Trim();
         }
 
         /// <summary>
