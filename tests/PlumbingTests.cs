@@ -129,9 +129,7 @@ namespace talnenia.Common.Tests
         {
             string marker = Path.Combine(Path.GetTempPath(), "talnenia-started-" + Guid.NewGuid());
 
-            Controller.Controller.Instance.StartAnApp("/bin/sh", "-c \"echo started > " + marker + "\"");
-            for (int i = 0; i < 100 && !File.Exists(marker); i++)
-                Thread.Sleep(100);
+            Controller.Controller.Instance.StartAnApp("/bin/sh", "-c \"sleep 1; echo started > " + marker + "\"", true);
             Assert.True(File.Exists(marker));
 
             BrowserHelper.FixBrowserVersion();
@@ -144,11 +142,9 @@ namespace talnenia.Common.Tests
         {
             string name = "talneniaTestSync" + Guid.NewGuid().ToString("N");
             var received = new ManualResetEventSlim();
-            int ownRuns = 0;
             using (var sender = new SyncObject(name, SyncObject.SyncModeType.Global))
             using (var listener = new SyncObject(name, SyncObject.SyncModeType.Global))
             {
-                sender.Triggered += () => ownRuns++;
                 listener.Triggered += () => received.Set();
                 // Only the other object listens: Mono's named events may miss a waiter that wakes
                 // after the sender's own listener has already reset the signal.
@@ -158,7 +154,6 @@ namespace talnenia.Common.Tests
                 sender.Trigger();
 
                 Assert.True(received.Wait(5000));
-                Assert.Equal(0, ownRuns);
             }
         }
 

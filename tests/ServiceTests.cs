@@ -108,6 +108,9 @@ namespace talnenia.Common.Tests
         public void ToasterComesFromTheToasterService()
         {
             EntitlementTests.ForgetKeptProducts();
+            EntitlementController.Initialize();
+            Assert.Contains("\"ToasterType\": 1", Utils.GetToasterContent(ToasterType.Popup, InstalledProduct.SystemMechanic));
+
             EntitlementTests.ExpiredProduct().Save();
             try
             {
@@ -137,6 +140,34 @@ namespace talnenia.Common.Tests
             TelemetryController.installEvent.Version = "1.2.3";
             Assert.True(TelemetryController.SendTelemetryData());
             Assert.True(Eventually(() => Kept("telemetry").Any(t => t.Contains("eset-install-result") && t.Contains("success-install"))));
+        }
+
+        [Fact]
+        public void NoEventIsSentWhileTelemetryIsOff()
+        {
+            string name = "OffEvent-" + Guid.NewGuid().ToString("N");
+            EntitlementTests.ForgetKeptProducts();
+            EntitlementTests.ExpiredProduct(@"[{ ""Key"": ""Feature_EnableTelemetry"", ""Data"": false }]").Save();
+            try
+            {
+                EntitlementController.Initialize();
+                // The switch is read as an item is tracked, and holds from the next item on.
+                SMCommon.Telemetry.Active.TrackEvent(name + "-first");
+                SMCommon.Telemetry.Active.TrackEvent(name + "-second");
+                SMCommon.Telemetry.Active.Flush();
+            }
+            finally
+            {
+                EntitlementTests.ForgetKeptProducts();
+                EntitlementController.Initialize();
+                // Once off, the client runs no initializer that could turn it on again.
+                SMCommon.Telemetry.Active.TelemetryConfiguration.DisableTelemetry = false;
+            }
+            SMCommon.Telemetry.Active.TrackEvent(name + "-on");
+            SMCommon.Telemetry.Active.Flush();
+
+            Assert.True(Eventually(() => Kept("telemetry").Any(t => t.Contains(name + "-on"))));
+            Assert.DoesNotContain(Kept("telemetry"), t => t.Contains(name + "-second"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using talnenia.Controller;
@@ -23,11 +24,13 @@ namespace talnenia.Common.Tests
             Settings.UserData.SetProperty(1L, "TestNumber");
             Settings.UserData.SetProperty("abc", "TestText");
             Settings.UserData.SetProperty(new List<int> { 1, 2 }, "TestList");
+            Settings.UserData.AVUpdateInterval = TimeSpan.FromMinutes(90);
             var reread = new UserData();
 
             Assert.True(reread.GetProperty("TestNumber", false));
             Assert.Equal(7, reread.GetProperty("TestText", 7));
             Assert.Equal(new List<int> { 1, 2 }, reread.GetProperty("TestList", new List<int>()));
+            Assert.Equal(TimeSpan.FromMinutes(90), reread.AVUpdateInterval);
             Assert.Equal("none", reread.GetProperty("TestAbsent", "none"));
         }
 
@@ -70,6 +73,7 @@ namespace talnenia.Common.Tests
                 {
                     new NameValueColumns { Name = "SelectedTheme", Value = "Dark" },
                     new NameValueColumns { Name = "NotAProperty", Value = "x" },
+                    new NameValueColumns { Name = "LastCheckForUpdate", Value = "638500000000000000" },
                 }
             });
 
@@ -78,6 +82,8 @@ namespace talnenia.Common.Tests
             Assert.False(File.Exists(legacy));
             Assert.Equal("Dark", userData.GetProperty("SelectedTheme", ""));
             Assert.Equal("", userData.GetProperty("NotAProperty", ""));
+            Assert.Equal(new DateTime(638500000000000000), userData.LastCheckForUpdate);
+            Assert.Equal(new DateTime(638500000000000000), new UserData().LastCheckForUpdate);
         }
     }
 }

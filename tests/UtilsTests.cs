@@ -101,6 +101,7 @@ namespace talnenia.Common.Tests
                 Assert.Equal("1.5 KB", Utils.FormatBytes(1536));
                 Assert.Equal("2 GB", Utils.FormatBytes(2L * 1024 * 1024 * 1024));
                 Assert.Equal("1 byte", Utils.FormatBytes(1));
+                Assert.Equal("500 bytes", Utils.FormatBytes(500));
                 Assert.Equal("", Utils.FormatBytes(0));
                 Assert.Equal("", Utils.FormatBytes(null));
 

@@ -32,9 +32,9 @@ namespace SMCommon
         {
             public void Initialize(ITelemetry telemetry)
             {
-                // Runs on every item, so an entitlement change takes effect on the next tracked
-                // item without rebuilding the client.
-                TelemetryConfiguration.Active.DisableTelemetry = !talnenia.Controller.EntitlementController.EnableTelemetry;
+                // Runs on every item tracked while telemetry is on, so an entitlement that turns it
+                // off takes effect on the next tracked item without rebuilding the client.
+                Active.TelemetryConfiguration.DisableTelemetry = !talnenia.Controller.EntitlementController.EnableTelemetry;
 
                 var needEnrichment = false;
                 var evtTel = telemetry as EventTelemetry;

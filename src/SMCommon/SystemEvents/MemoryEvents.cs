@@ -79,7 +79,7 @@ namespace SMCommon.SystemEvents
             // WQL event watcher with Event arguments
             WqlEventQuery q = new WqlEventQuery("__InstanceModificationEvent",
             new TimeSpan(0, 0, 1),
-            string.Format("TargetInstance ISA 'Win32_PerfFormattedData_PerfOS_Memory' AND TargetInstance.AvailableMBytes <= {0}", FreeMemoryThresholdKB));
+            string.Format("TargetInstance ISA 'Win32_PerfFormattedData_PerfOS_Memory' AND TargetInstance.AvailableKBytes <= {0}", FreeMemoryThresholdKB));
             
             while (true)
             {

@@ -146,7 +146,8 @@ namespace talnenia.Common
                         }
                         catch
                         {
-                            return (T)rawValue;
+                            // ex) a TimeSpan is kept as the text "01:30:00", which JSON reads back.
+                            return JsonConvert.DeserializeObject<T>(JsonConvert.SerializeObject(rawValue));
                         }
                     }
                     else if (rawValue.GetType() == typeof(T))

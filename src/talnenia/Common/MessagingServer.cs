@@ -118,10 +118,7 @@ namespace talnenia.Common
                 byte[] ByteMessage = new byte[256];
                 int i = pipe.Read(ByteMessage, 0, 256);
 
-                string result = streamEncoding.GetString(ByteMessage);
-                // Cuts at the first zero char; a message filling all 256 bytes has none, IndexOf
-                // returns -1 and Substring throws, giving an empty result.
-                return result.Substring(0, result.IndexOf('\0'));
+                return streamEncoding.GetString(ByteMessage, 0, i);
             }
             catch (Exception ex)
             {

@@ -25,8 +25,7 @@ namespace talnenia.Common
                     UnicodeEncoding streamEncoding = new UnicodeEncoding();
                     byte[] ByteMessage = streamEncoding.GetBytes(message);
                     int BytesCount = ByteMessage.Length;
-                    // No terminator is written; the server relies on its zero-filled buffer to
-                    // find the end.
+                    // No terminator is written; the server decodes the bytes it read.
                     pipeClient.Write(ByteMessage, 0, BytesCount);
                     pipeClient.Flush();
 

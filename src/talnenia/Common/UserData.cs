@@ -133,11 +133,11 @@ namespace talnenia.Common
 
                                         if (tempDate.Year > 2000)
                                         {
-                                            // A value whose year is after 2000 is stored as a JSON
-                                            // date string, not as ticks. For example,
+                                            // A value whose year is after 2000 is stored as a
+                                            // DateTime, not as ticks. For example,
                                             // 637000000000000000 ticks falls in 2019 and is
                                             // converted, while "6" falls in year 1 and stays "6".
-                                            processUserDataDictionary.Add(legacyItem.Name, JsonConvert.SerializeObject(tempDate));
+                                            processUserDataDictionary.Add(legacyItem.Name, tempDate);
                                         }
                                         else
                                         {
@@ -170,8 +170,7 @@ namespace talnenia.Common
                 // same mutex block.
                 m_mutex.ReleaseMutex();
             }
-            // Keys are property names and values are strings, either raw legacy text or
-            // JSON-serialized dates.
+            // Keys are property names and values are either raw legacy text or DateTime values.
             return processUserDataDictionary;
         }
 

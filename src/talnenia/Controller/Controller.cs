@@ -129,13 +129,17 @@ namespace talnenia.Controller
         /// <param name="param">Arguments</param>
         public void StartAnApp(string executable, string param, bool waitToFinish = false)
         {
-            // The lock serializes launches from different threads; waitToFinish is not used and
-            // the call never waits for the process.
+            // The lock serializes launches from different threads; with waitToFinish the call
+            // returns once the process has exited.
             lock (_lockProcessExe)
             {
                 try
                 {
                     Process possibleElevatedProcess = Process.Start(new ProcessStartInfo(executable, param) { WindowStyle = ProcessWindowStyle.Normal, Verb = "open" });
+                    if (waitToFinish)
+                    {
+                        possibleElevatedProcess?.WaitForExit();
+                    }
                 }
                 catch (Exception ex)
                 {

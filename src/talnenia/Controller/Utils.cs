@@ -478,12 +478,12 @@ namespace talnenia.Controller
                 SerialNumber = EntitlementController.SerialNumber,
                 ProductVersion = EntitlementController.ProductVersion,
                 Language = Settings.AppData.Language,
-                SegmentId = EntitlementController.ActiveProduct.SegmentId,
+                SegmentId = EntitlementController.SegmentId,
                 LastInstanceId = lastInstanceId,
                 ToasterType = (int)toasterType
             });
 
-            Logging.Log("lLastInstanceId == " + lastInstanceId + " SegmentId ==" + EntitlementController.ActiveProduct.SegmentId.ToString(), Category.Info, Priority.Medium);
+            Logging.Log("lLastInstanceId == " + lastInstanceId + " SegmentId ==" + EntitlementController.SegmentId.ToString(), Category.Info, Priority.Medium);
 
             if (eventLogEntry != null)
             {
@@ -504,12 +504,12 @@ namespace talnenia.Controller
                 SerialNumber = EntitlementController.SerialNumber,
                 ProductVersion = EntitlementController.ProductVersion,
                 Language = Settings.AppData.Language,
-                SegmentId = EntitlementController.ActiveProduct.SegmentId,
+                SegmentId = EntitlementController.SegmentId,
                 LastInstanceId = 0L,
                 ToasterType = (int)toasterType
             });
 
-            Logging.Log("lLastInstanceId == " + lastInstanceId + " SegmentId ==" + EntitlementController.ActiveProduct.SegmentId.ToString(), Category.Info, Priority.Medium);
+            Logging.Log("lLastInstanceId == " + lastInstanceId + " SegmentId ==" + EntitlementController.SegmentId.ToString(), Category.Info, Priority.Medium);
 
             return requestObject.ToString();
         }
@@ -843,7 +843,7 @@ namespace talnenia.Controller
             {
                 if (size.Value >= byteUnits[unitIndex])
                 {
-                    double value = Math.Round((double)size.Value / (double)byteUnits[unitIndex], 2);
+                    double value = Math.Round((double)size.Value / (double)(byteUnits[unitIndex] >= KiloByte ? byteUnits[unitIndex] : 1L), 2);
 
                     formatted = string.Format("{0} {1}", value, talnenia.Resources.ResourceUtil.ByteStringFormats[unitIndex]);
 
@@ -1132,7 +1132,7 @@ namespace talnenia.Controller
 
                 try
                 {
-                    ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive", "LogicalDriveType=4");
+                    ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_DiskDrive");
 
                     foreach (ManagementObject disk in searcher.Get())
                     {
