@@ -35,13 +35,13 @@ namespace talnenia.Common.Tests
         }
 
         [Fact]
-        public void NameValueKeepsTheFirstPartAndMandatoryParametersMustBeGiven()
+        public void NameValueSplitsAtTheFirstEqualsSignAndMandatoryParametersMustBeGiven()
         {
             var cmd = new CommandLine();
             cmd.AddParameter(new CommandLine.Parameter("Out", "", "", "Output", true));
 
             Assert.False(cmd.Validate(new[] { "Level=a=b" }));
-            Assert.Equal("a", cmd["Level"]);
+            Assert.Equal("a=b", cmd["Level"]);
 
             Assert.True(cmd.Validate(new[] { "Out=x" }));
             Assert.Equal("", cmd["Missing"]);

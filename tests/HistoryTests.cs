@@ -1,3 +1,4 @@
+using System.IO;
 using talnenia.Controller;
 using talnenia.Controller.SQLite;
 using Xunit;
@@ -12,12 +13,16 @@ namespace talnenia.Common.Tests
         {
             var db = UserDBController.Instance;
             db.ClearToolDataInHistory("T1");
+            // The other app records a run after this one loaded the table.
+            Utils.SaveJSONToFile(Path.Combine(TalneniaFolderPaths.AppDataProductFolder, ControllerConstants.HistoryFileName),
+                new HistoryTable { Data = new[] { new HistoryColumns { ToolID = "T2", Type = "Auto" } } });
 
             db.InsertHistory("T1", "Test tool", "3", "", "20260101", "ran");
 
             db.PrepareHistory();
             Assert.True(db.ToolIdExistsInHistory("T1"));
             Assert.Contains(db.HistoryTable.Data, h => h.ToolID == "T1" && h.Type == "Manual");
+            Assert.True(db.ToolIdExistsInHistory("T2"));
             db.ClearToolDataInHistory("T1");
             Assert.False(db.ToolIdExistsInHistory("T1"));
         }

@@ -92,7 +92,7 @@ namespace talnenia.Common.Tests
         public void IniFileGivesSectionsKeysAndSkipsComments()
         {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, string.Join(Environment.NewLine,
+            File.WriteAllText(file, string.Join("\n",
                 "; a comment", "[Update]", "Url=http://host/a=b", "; Size=1", "Size = 42", "", "[Other]", "Key=Value", "no equals sign"));
 
             var ini = new IniFile(file);
@@ -212,7 +212,8 @@ namespace talnenia.Common.Tests
                 GlobalSDKEvents.PendingActionEvent -= pendingHandler;
                 GlobalSDKEvents.WindowsUpdatedEvent -= updated;
             }
-            Assert.Throws<InvalidOperationException>(() => GlobalSDKEvents.GetToolsSelectedAllEvent());
+            // With no subscriber nothing is selected.
+            Assert.False(GlobalSDKEvents.GetToolsSelectedAllEvent());
         }
     }
 }

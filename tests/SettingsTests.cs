@@ -16,6 +16,10 @@ namespace talnenia.Common.Tests
             Settings.UserData.AutoUpdateSoftware = value;
 
             Assert.Equal(value, new UserData().AutoUpdateSoftware);
+
+            // A setting made before anything is read keeps the others in the file.
+            new UserData().SetProperty("x", "TestSetFirst");
+            Assert.Equal(value, new UserData().AutoUpdateSoftware);
         }
 
         [Fact]

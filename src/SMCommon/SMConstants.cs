@@ -28,9 +28,9 @@ namespace SMCommon
         public static string RUNDLL32Exe = @"C:\Windows\System32\RUNDLL32.exe";
 
         /// <summary>
-        /// Builds the same command line as PDFsFilterInf; nothing here marks it as an uninstall.
+        /// Runs the INF's DefaultUninstall section through RUNDLL32Exe.
         /// </summary>
-        public static string UninstallPDFsFilterInf = @"""%SystemRoot%\system32\InfDefaultInstall.exe"" " + @"" + @"" + PDFsFilterInfPath;
+        public static string UninstallPDFsFilterInf = RUNDLL32Exe + @" SETUPAPI.DLL,InstallHinfSection DefaultUninstall 132 " + PDFsFilterInfPath;
 
         //net stop CmdLine file mini file system filter
         public static string UninstallNetStopPDFsFilter = "sc stop PDFsFilter";
@@ -43,10 +43,10 @@ namespace SMCommon
 
         /// <summary>
         /// AppLocation ends with a separator, so Path.Combine followed by the literal backslash
-        /// yields one well-formed path; a path with spaces stays unquoted.
+        /// yields one well-formed path; it is quoted, so a path with spaces stays one argument.
         /// </summary>
-        public static string RegisterIncinerator = @"regsvr32.exe " + @"" + (Path.Combine(AppLocation, @"Incinerator")) + @"\Talnenia.ShellExt.dll";
-        public static string UnRegisterIncinerator = @"regsvr32.exe " + @"/u " + (Path.Combine(AppLocation, @"Incinerator")) + @"\Talnenia.ShellExt.dll";
+        public static string RegisterIncinerator = @"regsvr32.exe " + @"""" + (Path.Combine(AppLocation, @"Incinerator")) + @"\Talnenia.ShellExt.dll""";
+        public static string UnRegisterIncinerator = @"regsvr32.exe " + @"/u """ + (Path.Combine(AppLocation, @"Incinerator")) + @"\Talnenia.ShellExt.dll""";
 
 
         #endregion

@@ -47,9 +47,8 @@ namespace SMCommon
                 if (telemetry is ExceptionTelemetry)
                 {
                     // Skips the top six frames, which lie inside the SDK and this initializer,
-                    // then splits on whitespace too, so the five kept entries are tokens, not
-                    // whole frames.
-                    var stackLines = new StackTrace(6, true).ToString().Split(new string[] { "\r", "\n", " " }, StringSplitOptions.RemoveEmptyEntries);
+                    // and keeps the next five whole frames.
+                    var stackLines = new StackTrace(6, true).ToString().Split(new string[] { "\r", "\n" }, StringSplitOptions.RemoveEmptyEntries);
                     var callStack = stackLines.Take(5);
                     telemetry.Context.GlobalProperties["Stack"] = string.Join(Environment.NewLine, callStack);
                 }

@@ -507,7 +507,7 @@ namespace SMCommon.EventToasters
 
             if (EntitlementController.ActiveProduct.ProductId.Equals(CommonConstants.ProductId_SMP, StringComparison.OrdinalIgnoreCase))
             {
-                lastScanningType = CommonConstants.SCU_LAST_SCANNED_ID;
+                lastScanningType = CommonConstants.SMP_LAST_SCANNED_ID;
                 isSMPro = true;
             }
             else if (EntitlementController.ActiveProduct.ProductId.Equals(CommonConstants.ProductId_SMUD, StringComparison.OrdinalIgnoreCase))
@@ -577,9 +577,8 @@ namespace SMCommon.EventToasters
             {
                 dynamic eventlogValue = new System.Dynamic.ExpandoObject();
 
-                // The text always comes from LastAnalyzeRunTime, even on the free-product path
-                // where the overdue check used LastSMFreeAnalyzeRunTime.
-                eventlogValue.LastScanTime = isFreeScanNull ? CommonConstants.NeverRun_Display : UserData.LastAnalyzeRunTime.ToString();
+                // The text comes from the same scan time that the overdue check used.
+                eventlogValue.LastScanTime = isFreeScanNull ? CommonConstants.NeverRun_Display : (isSMFREE ? UserData.LastSMFreeAnalyzeRunTime : UserData.LastAnalyzeRunTime).ToString();
 
                 if (!isFreeScanNull)
                 {
@@ -804,7 +803,7 @@ namespace SMCommon.EventToasters
                 return false;
             }
 
-            Process computerRunning = CommonUtil.OpenWithStartInfo(_activeSyncPath, syncparams);
+            using Process computerRunning = CommonUtil.OpenWithStartInfo(_activeSyncPath, syncparams);
 
             if (computerRunning == null)
             {
@@ -1018,7 +1017,7 @@ namespace SMCommon.EventToasters
                     if (timespan.TotalHours < toasterevent.Delayed)
                     {
                         var time = et.DisplayDateTime;
-                        time = time.AddHours(toasterevent.Delayed);
+                        et.DisplayDateTime = time.AddHours(toasterevent.Delayed);
                     }
                     return et;
                 }

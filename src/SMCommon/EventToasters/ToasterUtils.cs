@@ -117,7 +117,7 @@ namespace SMCommon.EventToasters
                 return false;
             }
 
-            Process processLaunched = CommonUtil.OpenWithStartInfo(activeSyncexeLocation, argus);
+            using Process processLaunched = CommonUtil.OpenWithStartInfo(activeSyncexeLocation, argus);
 
             // Without waiting, true only means a launch was attempted, not that the popup showed;
             // a null process still returns true.
@@ -200,7 +200,7 @@ namespace SMCommon.EventToasters
                 }
             }
 
-            Process processLaunched = CommonUtil.OpenWithStartInfo(activeSyncexeLocation, argus);
+            using Process processLaunched = CommonUtil.OpenWithStartInfo(activeSyncexeLocation, argus);
 
             // wait until it is done
             if (processLaunched != null)

@@ -116,8 +116,9 @@ namespace SMCommon.SystemEvents
         /// <param name="e"></param>
         private static void _networkHostChange_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // Each tick adds the handlers again, so after n ticks every result reaches each
-            // handler n times.
+            // The handlers are taken off before they are added, so each stays subscribed once.
+            PingUtils.OnLANHostFound -= new LANHostFoundDelegate(PingUtils_OnLANHostFound);
+            PingUtils.OnLANHostScanFinished -= new LANHostFinishedDelegate(PingUtils_OnLANHostScanFinished);
             PingUtils.OnLANHostFound += new LANHostFoundDelegate(PingUtils_OnLANHostFound);
             PingUtils.OnLANHostScanFinished += new LANHostFinishedDelegate(PingUtils_OnLANHostScanFinished);            
             PingUtils.Ping(_selfAddress);
@@ -290,7 +291,7 @@ namespace SMCommon.SystemEvents
         private static bool _DoProcessCheckNetsh()
         {
             bool retVal = false;
-            Process p = new Process();           
+            using Process p = new Process();           
             p.StartInfo.FileName = "netsh.exe";
             p.StartInfo.Arguments = "wlan show networks";
             p.StartInfo.UseShellExecute = false;

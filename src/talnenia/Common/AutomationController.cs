@@ -221,11 +221,11 @@ namespace talnenia.Common
             //for whatever the user does
             foreach (PropertyInfo prop in RegisteredViews["Shell"].GetType().GetProperties())
             {
-                if (prop.Name.ToUpper() == Cmd.ToUpper())
+                // Only ICommand properties are commands; another property of the same name is
+                // passed over.
+                if (prop.Name.ToUpper() == Cmd.ToUpper() && prop.PropertyType.Name == "ICommand")
                 {
                     JSONOutputFile = prop.Name;
-                    // The property type is not checked here, so any Shell property matching the
-                    // name must hold an ICommand, or the cast throws.
                     ICommand cmd = (ICommand)RegisteredViews["Shell"].GetType().GetProperty(prop.Name).GetValue(RegisteredViews["Shell"]);
                     // The command is only queued at Background priority. "Success" means it was
                     // dispatched, not that it finished or succeeded.
@@ -244,9 +244,9 @@ namespace talnenia.Common
 
             foreach (PropertyInfo prop in RegisteredViews[ViewName].GetType().GetProperties())
             {
-                JSONOutputFile = prop.Name;
-                if (prop.Name.ToUpper() == Cmd.ToUpper())
+                if (prop.Name.ToUpper() == Cmd.ToUpper() && prop.PropertyType.Name == "ICommand")
                 {
+                    JSONOutputFile = prop.Name;
                     var p = RegisteredViews[ViewName].GetType().GetProperty(prop.Name);
                     ICommand cmd = (ICommand)p.GetValue(RegisteredViews[ViewName]);
                     System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
@@ -327,9 +327,9 @@ namespace talnenia.Common
                 {
                     VisualElement el = new VisualElement();
                     el.Name = ui.Name;
-                    // This reads each public field's current value. A field holding null makes
-                    // GetType throw.
-                    el.Type = RegisteredViews[ViewName].GetType().GetField(ui.Name).GetValue(RegisteredViews[ViewName]).GetType();
+                    // This reads each public field's current value; a field holding null gives
+                    // its declared type.
+                    el.Type = RegisteredViews[ViewName].GetType().GetField(ui.Name).GetValue(RegisteredViews[ViewName])?.GetType() ?? ui.FieldType;
                     elements.Add(el);
                 }
 
@@ -341,7 +341,7 @@ namespace talnenia.Common
                     {
                         VisualElement el = new VisualElement();
                         el.Name = ui.Name;
-                        el.Type = RegisteredViews[ViewName + "Control"].GetType().GetField(ui.Name).GetValue(RegisteredViews[ViewName + "Control"]).GetType();
+                        el.Type = RegisteredViews[ViewName + "Control"].GetType().GetField(ui.Name).GetValue(RegisteredViews[ViewName + "Control"])?.GetType() ?? ui.FieldType;
                         elements.Add(el);
                     }
                 }

@@ -175,6 +175,12 @@ namespace talnenia.Common
 
         public virtual void SetProperty<T>(T value, [CallerMemberName] string propertyName = null)
         {
+            // An empty store reads the file first, so the save keeps the other settings.
+            if ((Items?.Count ?? 0) == 0)
+            {
+                ReadData();
+            }
+
             if (Items.TryGetValue(propertyName, out object rawValue))
             {
                 if (rawValue != null)
@@ -194,6 +200,11 @@ namespace talnenia.Common
 
         protected virtual void SetPropertyForceSave<T>(T value, [CallerMemberName] string propertyName = null)
         {
+            if ((Items?.Count ?? 0) == 0)
+            {
+                ReadData();
+            }
+
             // Saves even when the value is unchanged, but leaves a key that holds null untouched.
             if (Items.TryGetValue(propertyName, out object rawValue))
             {

@@ -207,8 +207,8 @@ namespace talnenia.Common
                 else if (argsItem.Contains("="))
                 {
                     // Only the first '=' separates name from value; for "a=b=c" the value becomes
-                    // "b" and "c" is dropped.
-                    var names = argsItem.Split(new[] { '=' });
+                    // "b=c".
+                    var names = argsItem.Split(new[] { '=' }, 2);
                     // The name keeps its leading '/' or '-', so "/x=1" registers under "/x", not
                     // "x".
                     var param = AddParameter(names[0], "", "", "");
@@ -383,13 +383,13 @@ namespace talnenia.Common
             string[] description_list = param.Description.Split('\n');
             line += String.Format(format,
                 param.Name,
-                description_list[0]) + "\n";
+                description_list[0]);
 
             for (int i = 1; i < description_list.Length; i++)
             {
                 line += String.Format(format,
                     "",
-                    description_list[i]) + "\n";
+                    description_list[i]);
             }
             return line;
         }

@@ -124,8 +124,13 @@ namespace talnenia.Common
 
         private void CreateDialogWindow()
         {
-            // Any earlier window is closed first, so at most one pop-up exists per control.
+            // Any earlier window is closed first and gives up the content, so at most one pop-up
+            // exists per control and the content can move into the new one.
             _dialogWindow?.Close();
+            if (_dialogWindow != null)
+            {
+                _dialogWindow.Content = null;
+            }
 
             // AllowsTransparency requires WindowStyle.None; the transparent background lets the
             // drop shadow and margin show around the content.

@@ -85,8 +85,12 @@ namespace talnenia.Common
                 }
 
             }
-            // Removes the whole custom log, including entries from other sources.
-            EventLog.Delete(TaskSchedulerConstants.EventLogName);
+            // Removes the whole custom log, including entries from other sources; a log that does
+            // not exist is skipped so the rest of the uninstall still runs.
+            if (EventLog.Exists(TaskSchedulerConstants.EventLogName))
+            {
+                EventLog.Delete(TaskSchedulerConstants.EventLogName);
+            }
 
             RemoveSchduledTasks();
 

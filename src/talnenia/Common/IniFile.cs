@@ -88,9 +88,8 @@ namespace talnenia.Common
                     Section section = null;
                     if (!System.IO.File.Exists(file)) return sections;
                     var tx = System.IO.File.ReadAllText(file);
-                    // Splitting on Environment.NewLine only handles CRLF files; LF-only files
-                    // become one line.
-                    var all = tx.Split(new string[] { System.Environment.NewLine },
+                    // Both CRLF and LF-only files split into lines.
+                    var all = tx.Split(new string[] { "\r\n", "\n" },
                         System.StringSplitOptions.RemoveEmptyEntries);
                     foreach (var line in all.Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => x.Trim()))
                     {

@@ -48,6 +48,7 @@ namespace talnenia.Common
 
         public static void StopServer()
         {
+            _isThreadStarted = false;
             try
             {
                 if (_pipeServer?.IsConnected ?? false)
@@ -61,18 +62,19 @@ namespace talnenia.Common
 
         private static void StartNewListeningInstance()
         {
-            while (true)
+            while (_isThreadStarted)
             {
                 try
                 {
                     PipeSecurity pipeSa = new PipeSecurity();
                     // Grants the built-in Users group access so processes of other users or
-                    // integrity levels can connect.
+                    // integrity levels can connect, but not create instances of this pipe.
                     pipeSa.AddAccessRule(new PipeAccessRule(
                         new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
                         PipeAccessRights.ReadWrite |
-                        PipeAccessRights.CreateNewInstance |
                         PipeAccessRights.ReadPermissions, AccessControlType.Allow));
+                    // Only this user's processes may create further instances.
+                    pipeSa.AddAccessRule(new PipeAccessRule(WindowsIdentity.GetCurrent().User, PipeAccessRights.FullControl, AccessControlType.Allow));
 
                     // A new pipe instance is created per message; -1 allows the maximum number of
                     // instances.
@@ -100,9 +102,7 @@ namespace talnenia.Common
                 {
                     int t = Logging.Log(ex, Category.Warn);
                     Thread.Sleep(500); //avoid overcrowding
-                    // Any error ends the listening loop for good; Start will not restart it
-                    // because the flag stays set.
-                    break;
+                    // An error ends only this instance; the loop goes on until StopServer.
                 }
             }
         }

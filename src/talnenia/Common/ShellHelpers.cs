@@ -78,8 +78,8 @@ namespace talnenia.Common
                 var path = item;
 
                 // A trailing separator is trimmed so "C:\dir\" and "C:\dir" both resolve to the
-                // same directory.
-                if (path.EndsWith(Path.DirectorySeparatorChar.ToString()) || path.EndsWith(Path.AltDirectorySeparatorChar.ToString()))
+                // same directory; a drive root such as "C:\" keeps it.
+                if ((path.EndsWith(Path.DirectorySeparatorChar.ToString()) || path.EndsWith(Path.AltDirectorySeparatorChar.ToString())) && path.Length > Path.GetPathRoot(path).Length)
                 {
                     path = path.Remove(path.Length - 1);
                 }
@@ -203,8 +203,9 @@ namespace talnenia.Common
                 cmdProc.StartInfo.CreateNoWindow = true;
                 cmdProc.StartInfo.RedirectStandardOutput = true;
                 cmdProc.Start();
-                // Blocks until the process ends; with standard output redirected but never read,
-                // heavy output can stall it.
+                // The output is read to its end first, so a full pipe cannot stall the process
+                // while this waits for it to end.
+                cmdProc.StandardOutput.ReadToEnd();
                 cmdProc.WaitForExit();
                 bOk = (cmdProc.ExitCode == 0);
                 cmdProc.Close();

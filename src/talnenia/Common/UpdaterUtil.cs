@@ -163,8 +163,8 @@ namespace talnenia.Common
                     // The size is checked first, so a file of the wrong length is never hashed.
                     if (fi.Length == size)
                     {
-                        SHA256 sha256 = SHA256.Create();
-                        using (FileStream fileStream = new FileStream(updaterFile, FileMode.Open))
+                        using (SHA256 sha256 = SHA256.Create())
+                        using (FileStream fileStream = new FileStream(updaterFile, FileMode.Open, FileAccess.Read))
                         {
                             fileStream.Position = 0;
                             // This gives uppercase hex with the hyphens removed, for example 64

@@ -135,7 +135,7 @@ namespace talnenia.Controller
             {
                 try
                 {
-                    Process possibleElevatedProcess = Process.Start(new ProcessStartInfo(executable, param) { WindowStyle = ProcessWindowStyle.Normal, Verb = "open" });
+                    using Process possibleElevatedProcess = Process.Start(new ProcessStartInfo(executable, param) { WindowStyle = ProcessWindowStyle.Normal, Verb = "open" });
                     if (waitToFinish)
                     {
                         possibleElevatedProcess?.WaitForExit();

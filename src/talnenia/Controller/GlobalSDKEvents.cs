@@ -23,9 +23,9 @@ namespace talnenia.Controller
         }
         public static bool GetToolsSelectedAllEvent()
         {
-            // With no subscriber the invoke yields null and the cast throws; with several, only
-            // the last handler's result is returned.
-            return (bool)ToolsSelectedAllEvent?.Invoke(null);
+            // With no subscriber nothing is selected; with several, only the last handler's
+            // result is returned.
+            return ToolsSelectedAllEvent?.Invoke(null) ?? false;
         }
         public static void SetToolsSelectedAllEvent(bool? isSelected)
         {

@@ -99,9 +99,10 @@ namespace talnenia.Controller
             try
             {
                 var query = "SELECT * FROM Win32_OperatingSystem";
-                var searcher = new ManagementObjectSearcher(query);
+                using var searcher = new ManagementObjectSearcher(query);
+                using var results = searcher.Get();
                 // Only the Caption of the first Win32_OperatingSystem instance is used.
-                var firstResult = searcher.Get().OfType<ManagementObject>().Select(x => x.GetPropertyValue("Caption")).FirstOrDefault();
+                var firstResult = results.OfType<ManagementObject>().Select(x => x.GetPropertyValue("Caption")).FirstOrDefault();
                 if (firstResult != null)
                 {
                     os = firstResult.ToString();
@@ -122,7 +123,7 @@ namespace talnenia.Controller
         {
             try
             {
-            RegistryKey rk = Registry.LocalMachine.OpenSubKey(path);
+            using RegistryKey rk = Registry.LocalMachine.OpenSubKey(path);
             if (rk == null) return "";
             // A value that is not a string makes the cast throw, and the catch turns that into "".
             return (string)rk.GetValue(key);

@@ -238,9 +238,7 @@ namespace talnenia.Controller
                 properties["MemoryScore"] = weiInfo.MemoryScore;
                 properties["GraphicsScore"] = weiInfo.GraphicsScore;
                 properties["DiskScore"] = weiInfo.DiskScore;
-                // INFO_OS_NAME is read from the BIOS info object's Caption, not from the OS info
-                // object.
-                properties["INFO_OS_NAME"] = biosInfo.Caption;
+                properties["INFO_OS_NAME"] = osInfo.Caption;
                 properties["INFO_BIOSINFO_MANUFACTURER"] = biosInfo.Manufacturer;
                 properties["INFO_OS_VERSION"] = osInfo.Version;
                 properties["INFO_OS_MANUFACTURER"] = osInfo.Manufacturer;

@@ -669,7 +669,7 @@ namespace talnenia.Controller
                     {
                         result = new DateTime(ticks);
                     }
-                    else if (!DateTime.TryParseExact(dateStr, "yyyy-mm-dddd", Controller.DateTimeFormat, DateTimeStyles.None, out result))
+                    else if (!DateTime.TryParseExact(dateStr, "yyyy-MM-dd", Controller.DateTimeFormat, DateTimeStyles.None, out result))
                     {
                         if (!DateTime.TryParse(dateStr, Controller.DateTimeFormat, DateTimeStyles.None, out result))
                         {
@@ -861,7 +861,7 @@ namespace talnenia.Controller
 
             try
             {
-                ServiceController service = new ServiceController(serviceName);
+                using ServiceController service = new ServiceController(serviceName);
 
                 if (service != null)
                 {
@@ -925,7 +925,7 @@ namespace talnenia.Controller
                     {
                         if (appKey.GetValue(valueName) != null)
                         {
-                            builder = builder.AddRegistryValue("HKLM", Path.Combine("SOFTWARE", ApplicationConstants.AppRegistryRootPath), valueName);
+                            builder = builder.AddRegistryValue("HKLM", ApplicationConstants.AppRegistryRootPath, valueName);
                         }
                     }
                     deviceId = builder.UseFormatter(new HashDeviceIdFormatter(() => SHA256.Create(), new Base64ByteArrayEncoder())).ToString();
@@ -1155,7 +1155,7 @@ namespace talnenia.Controller
                 return result;
             }
             /// <summary>
-            /// Only assessments with WinSPRLevel 1 are used. The unboxing to uint requires a uint32
+            /// Only valid assessments, WinSATAssessmentState 1, are used. Unboxing to uint needs a uint32
             /// value. The query itself is not guarded, so WMI failures propagate. If more instances
             /// match, JObject.Add throws on the repeated key and the first instance's values stay.
             /// </summary>
@@ -1171,7 +1171,7 @@ namespace talnenia.Controller
                 {
                     try
                     {
-                        if (((uint)CreateProperty("WinSPRLevel", assessment, "").Value) == 1)
+                        if (((uint)CreateProperty("WinSATAssessmentState", assessment, "").Value) == 1)
                         {
                             result.Add(CreateProperty("CPUScore", assessment, ""));
 

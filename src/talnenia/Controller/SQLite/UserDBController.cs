@@ -55,13 +55,16 @@ namespace talnenia.Controller.SQLite
             try
             {
                 // Blocks until the other app releases the mutex. An AbandonedMutexException still
-                // grants ownership, but it skips the write and only logs, so that save is lost.
-                HistoryFileMutex.WaitOne();
+                // grants ownership, so it is logged and the write goes on.
+                try
+                {
+                    HistoryFileMutex.WaitOne();
+                }
+                catch (AbandonedMutexException e)
+                {
+                    int logResult=Logging.Log($"Abandoned Mutex", e);
+                }
                 Utils.SaveJSONToFile(Path.Combine(TalneniaFolderPaths.AppDataProductFolder, ControllerConstants.HistoryFileName), this.HistoryTable);
-            }
-            catch (AbandonedMutexException e)
-            {
-                int logResult=Logging.Log($"Abandoned Mutex", e);
             }
             catch (Exception e)
             {
@@ -144,12 +147,15 @@ namespace talnenia.Controller.SQLite
         public void ClearToolDataInHistory(string toolId)
         {
             // Reloads from disk first so entries written by the other app survive the removal and
-            // save.
-            PrepareHistory();
-            var list = new List<HistoryColumns>(HistoryTable.Data);
-            var count = list.RemoveAll(x => x.ToolID == toolId);
-            HistoryTable.Data = list.ToArray();
-            SaveHistory();
+            // save; trdLock keeps an insert from running in between.
+            lock (trdLock)
+            {
+                PrepareHistory();
+                var list = new List<HistoryColumns>(HistoryTable.Data);
+                var count = list.RemoveAll(x => x.ToolID == toolId);
+                HistoryTable.Data = list.ToArray();
+                SaveHistory();
+            }
         } //end of  ClearToolDataInHistory()
 
         private void LoadLegacySettings()
@@ -220,8 +226,10 @@ namespace talnenia.Controller.SQLite
                         // Entries without a type are recorded as manual runs.
                         type = talnenia.Resources.Resources.Resources.Manual;
                     }
-                    // Copies the array so the append and trim happen on a list, and Data is
+                    // Reloads from disk first so entries written by the other app survive the
+                    // save. Copies the array so the append and trim happen on a list, and Data is
                     // swapped in whole only after trimming finishes.
+                    PrepareHistory();
                     var list = new List<HistoryColumns>(HistoryTable.Data);
                     HistoryColumns historyColumns =
                         new HistoryColumns { ToolID = toolId, ToolName = toolName, ActionDescr = actionDescr, ItemsCount = itemsCount, Type = type, TimeStamp = timeStamp };
