@@ -1,4 +1,4 @@
-namespace CHFDDEOGMHENCJCKAEHIKGPOEKDGIGHOCLPM {
+namespace SMCommon.Properties {
     using System;
     
     
@@ -12,7 +12,7 @@ namespace CHFDDEOGMHENCJCKAEHIKGPOEKDGIGHOCLPM {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class DNFOJAINNPAJIGNCMAPEBPGDHJHOODPLAPGI {
+    internal class PerceiveSDK {
         
         /// <summary>
         /// Built once on first access to ResourceManager and reused by every lookup after that.
@@ -25,7 +25,7 @@ namespace CHFDDEOGMHENCJCKAEHIKGPOEKDGIGHOCLPM {
         /// </summary>
         private static global::System.Globalization.CultureInfo resourceCulture;
         
-        internal DNFOJAINNPAJIGNCMAPEBPGDHJHOODPLAPGI() {
+        internal PerceiveSDK() {
         }
         
         /// <summary>
@@ -38,7 +38,7 @@ namespace CHFDDEOGMHENCJCKAEHIKGPOEKDGIGHOCLPM {
                 // together, each may build a manager and the last one is kept. Both point at the
                 // same embedded resource, so lookups give the same result.
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("CHFDDEOGMHENCJCKAEHIKGPOEKDGIGHOCLPM.DNFOJAINNPAJIGNCMAPEBPGDHJHOODPLAPGI", typeof(DNFOJAINNPAJIGNCMAPEBPGDHJHOODPLAPGI).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("SMCommon.Properties.PerceiveSDK", typeof(PerceiveSDK).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
