@@ -279,7 +279,7 @@ namespace SMCommon.EventToasters
             }
 
             // Sort uses EToastersEvent's own comparison, and its order decides the evaluation
-            // order in ProcessToasters0.
+            // order in QueueEventToasters.
             ToasterList.Sort();
             ToasterList.ForEach(e => Log("EventID: " + e.EventId + " OrderID: " + e.OrderId + " Blackout Period: " + e.BlackoutPeriod + " Delayed: " + e.Delayed + " IsEnabled: " + e.IsEnabled + " IsRecursive: " + e.IsRecursive + " RecheckConditionBeforeDisplay: " + e.RecheckConditionBeforeDisplay, Category.Info));
 
@@ -363,17 +363,17 @@ namespace SMCommon.EventToasters
 
         private void ShowEventsToasters()
         {
-            ProcessToasters0();
+            QueueEventToasters();
             ProcessingEventToasters();
 
             Log("End ShowEventsToasters()", Category.Info);
 
             // Set only after both processing steps finish. An exception that escapes
-            // ProcessToasters0 would leave ProcessToasters waiting for the full timeout.
+            // QueueEventToasters would leave ProcessToasters waiting for the full timeout.
             _mre.Set();
         }
 
-        private void ProcessToasters0()
+        private void QueueEventToasters()
         {
             _eventIndex = 0;
 
@@ -487,13 +487,13 @@ namespace SMCommon.EventToasters
             // The scan-overdue and network-tune-up checks run after the configured list. They
             // reuse the same eligibility rules but are always evaluated regardless of the list
             // position.
-            ProcessToasters1();
+            QueueOneTimeEventToasters();
 
-            ProcessToasters2();
+            QueueOngoingEventToasters();
         }
 
         // One-time events
-        private void ProcessToasters1()
+        private void QueueOneTimeEventToasters()
         {
             // GET SCAN DATE BY PRODUCTS
 
@@ -636,7 +636,7 @@ namespace SMCommon.EventToasters
         }
 
         // Ongoing events
-        private void ProcessToasters2()
+        private void QueueOngoingEventToasters()
         {
             DateTime lastNetbooster = UserData.LastNetBoosterOptimization;
             // A network tune-up that never ran is treated like an overdue one: an entry is logged
