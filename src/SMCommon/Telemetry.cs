@@ -102,7 +102,7 @@ namespace SMCommon
             builder.Use(next => new AdaptiveSamplingTelemetryProcessor(
                 new SamplingPercentageEstimatorSettings()
                 {
-                    MaxTelemetryItemsPerSecond = (double)talnenia.Controller.EntitlementController.MaxTelemetryItemsPerSecond,
+                    MaxTelemetryItemsPerSecond = talnenia.Controller.EntitlementController.MaxTelemetryItemsPerSecond,
                     SamplingPercentageDecreaseTimeout = TimeSpan.FromSeconds(2),
                     SamplingPercentageIncreaseTimeout = TimeSpan.FromSeconds(2),
                     EvaluationInterval = TimeSpan.FromSeconds(1),

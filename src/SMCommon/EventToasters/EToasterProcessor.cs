@@ -407,7 +407,7 @@ namespace SMCommon.EventToasters
                     };
                     // Expiry toasters are shown directly rather than queued, so they bypass the
                     // minimum interval and the queue.
-                    bool result = ShowEBTToaster(et);
+                    ShowEBTToaster(et);
                 }
 
                 if (EntitlementController.ActiveProduct.ProductId.Equals(CommonConstants.ProductId_SMP))
@@ -424,7 +424,7 @@ namespace SMCommon.EventToasters
                         OrderId = 0,
                         Priority = 0
                     };
-                    bool result = ShowEBTToaster(et);
+                    ShowEBTToaster(et);
                 }
 
                 if (EntitlementController.ActiveProduct.ProductId.Equals(CommonConstants.ProductId_SMUD, StringComparison.OrdinalIgnoreCase))

@@ -354,7 +354,7 @@ namespace SMCommon.SystemEvents
             EventLogger.LogMessage(MessagesSource.enSystemMechanic, MessagesIds.SM_UNSECURE_NETWORK_CONNECT, vMsgDB);
 
             // The toaster result is not used.
-            bool Status = EventToasters.ToasterUtils.DisplayToaster ((int)eventToastIds.UnsecureWifiNetwork, true,false);
+            EventToasters.ToasterUtils.DisplayToaster ((int)eventToastIds.UnsecureWifiNetwork, true,false);
         }
     }
 }

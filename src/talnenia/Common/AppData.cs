@@ -186,8 +186,7 @@ namespace talnenia.Common
             get
             {
                 // Despite the name this holds a DateTime, not a string; MinValue when unset.
-                DateTime dt = this.GetProperty((DateTime)DateTime.MinValue);
-                return dt;
+                return this.GetProperty(DateTime.MinValue);
             }
             set
             {

@@ -105,7 +105,7 @@ namespace talnenia.Common
                 {
                     // ShowDialog blocks until the window closes, so _isOpen is set only after that
                     // for modal dialogs.
-                    var result = _dialogWindow.ShowDialog();
+                    _dialogWindow.ShowDialog();
                 }
                 else
                 {

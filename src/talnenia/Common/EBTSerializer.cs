@@ -44,7 +44,7 @@ namespace talnenia.Common
                 {
                     // Write failures are logged at Info category, which Logging only records when
                     // debug logging is on.
-                    int t = Logging.Log(Pr.X("Serializer: Exception on SerializeToDisk:"), ex, Category.Info);
+                    Logging.Log(Pr.X("Serializer: Exception on SerializeToDisk:"), ex, Category.Info);
                 }
             }
             return success;

@@ -127,13 +127,13 @@ namespace talnenia.Common
                 {
                     if (!CheckSourceExistsInCorrectEventLog(source))
                     {
-                        bool addEventSource = AddEventSource(source);
+                        AddEventSource(source);
                     }
                 }
             }
-            catch (Exception abc)
+            catch (Exception ex)
             {
-                var result = Logging.Log(abc, Category.Exception, Priority.Medium);
+                Logging.Log(ex, Category.Exception, Priority.Medium);
             }
         }
 

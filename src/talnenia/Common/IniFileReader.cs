@@ -76,7 +76,7 @@ namespace talnenia.Common
             }
             catch (Exception ex)
             {
-                int t = Logging.Log(ex, Category.Debug);
+                Logging.Log(ex, Category.Debug);
             }
             return null;
         }
@@ -107,7 +107,7 @@ namespace talnenia.Common
             }
             catch (Exception ex)
             {
-                int t = Logging.Log(ex, Category.Debug);
+                Logging.Log(ex, Category.Debug);
             }
 
             // An empty string is returned both for a missing key and for a failure.

@@ -34,7 +34,7 @@ namespace talnenia.Common
                 }
 
                 _isThreadStarted = true;
-                Task t1 = Task.Run(() =>
+                Task.Run(() =>
                 {
                     StartNewListeningInstance();
                 });
@@ -42,7 +42,7 @@ namespace talnenia.Common
             }
             catch (Exception ex)
             {
-                int t = Logging.Log(ex, Category.Debug);
+                Logging.Log(ex, Category.Debug);
             }
         }
 
@@ -100,7 +100,7 @@ namespace talnenia.Common
                 }
                 catch (Exception ex)
                 {
-                    int t = Logging.Log(ex, Category.Warn);
+                    Logging.Log(ex, Category.Warn);
                     Thread.Sleep(500); //avoid overcrowding
                     // An error ends only this instance; the loop goes on until StopServer.
                 }
@@ -122,7 +122,7 @@ namespace talnenia.Common
             }
             catch (Exception ex)
             {
-                int t = Logging.Log(ex, Category.Debug);
+                Logging.Log(ex, Category.Debug);
             }
             return "";
         }

@@ -40,7 +40,7 @@ namespace talnenia.Common
             }
             catch (Exception ex)
             {
-                int t = Logging.Log(ex, Microsoft.Practices.Prism.Logging.Category.Exception);
+                Logging.Log(ex, Microsoft.Practices.Prism.Logging.Category.Exception);
             }
             return false;
         }

@@ -248,7 +248,7 @@ namespace talnenia.Common
                         }
                         catch (Exception ex)
                         {
-                            int returnValue = Logging.Log("Unable to Download update from " + updateUrl + " to " + updaterFile, ex, Category.Exception, Priority.Medium, false);
+                            Logging.Log("Unable to Download update from " + updateUrl + " to " + updaterFile, ex, Category.Exception, Priority.Medium, false);
                         }
                     }
                 }

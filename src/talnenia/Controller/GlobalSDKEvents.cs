@@ -31,7 +31,7 @@ namespace talnenia.Controller
         {
             // The handlers' return value is ignored; passing null asks handlers for state rather
             // than setting it.
-            var result = ToolsSelectedAllEvent?.Invoke(isSelected);
+            ToolsSelectedAllEvent?.Invoke(isSelected);
             return;
         }
         public static void FirePendingActionEvent(bool pending)

@@ -98,7 +98,7 @@ namespace talnenia.Controller
                 // The flag is set before Set so this process's listener skips the event it raised
                 // itself; otherwise Both mode would run local handlers twice.
                 _isTriggered = true;
-                var b = _trigger.Set();
+                _trigger.Set();
             }
         }
 
@@ -122,7 +122,7 @@ namespace talnenia.Controller
             }
             catch (Exception e)
             {
-                var r = Logging.Log(e, Microsoft.Practices.Prism.Logging.Category.Exception, Microsoft.Practices.Prism.Logging.Priority.Medium);
+                Logging.Log(e, Microsoft.Practices.Prism.Logging.Category.Exception, Microsoft.Practices.Prism.Logging.Priority.Medium);
                 return false;
             }
 
@@ -134,7 +134,7 @@ namespace talnenia.Controller
         {
             if (Started)
             {
-                var b = _exit.Set();
+                _exit.Set();
             }
         }
 

@@ -40,7 +40,7 @@ namespace talnenia.Controller.SQLite
             var instance = new UserDBController();
             // The folder must exist before PrepareHistory may call SaveHistory to write a fresh
             // file.
-            DirectoryInfo di = Directory.CreateDirectory(TalneniaFolderPaths.AppDataProductFolder);
+            Directory.CreateDirectory(TalneniaFolderPaths.AppDataProductFolder);
 
             instance.PrepareHistory();
             return instance;
@@ -62,13 +62,13 @@ namespace talnenia.Controller.SQLite
                 }
                 catch (AbandonedMutexException e)
                 {
-                    int logResult=Logging.Log($"Abandoned Mutex", e);
+                    Logging.Log($"Abandoned Mutex", e);
                 }
                 Utils.SaveJSONToFile(Path.Combine(TalneniaFolderPaths.AppDataProductFolder, ControllerConstants.HistoryFileName), this.HistoryTable);
             }
             catch (Exception e)
             {
-                int logResult = Logging.Log($"Exception in UserDBController' ::    SaveHistory()" + e.Message, e);
+                Logging.Log($"Exception in UserDBController' ::    SaveHistory()" + e.Message, e);
             }
             finally
             {
@@ -106,7 +106,7 @@ namespace talnenia.Controller.SQLite
             }
             catch (Exception ex)
             {
-                int logResult = Logging.Log(Constant.InvalidHistoryFile, ex);
+                Logging.Log(Constant.InvalidHistoryFile, ex);
             }
 
             try
@@ -126,7 +126,7 @@ namespace talnenia.Controller.SQLite
             }
             catch (Exception ex)
             {
-                int logResult = Logging.Log(Constant.InvalidHistoryFile, ex);
+                Logging.Log(Constant.InvalidHistoryFile, ex);
             }
 
         } //end of  PrepareHistory()
@@ -252,7 +252,7 @@ namespace talnenia.Controller.SQLite
             }
             catch (Exception e)
             {
-                int logResult = Logging.Log(Constant.InvalidHistoryFile + e.Message, e);
+                Logging.Log(Constant.InvalidHistoryFile + e.Message, e);
             }
             // Returns true even when the insert or save failed; failures only reach the log.
             return true;
