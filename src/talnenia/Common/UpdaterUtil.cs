@@ -170,8 +170,8 @@ namespace talnenia.Common
                             // This gives uppercase hex with the hyphens removed, for example 64
                             // characters for the 32-byte digest. Equals is case-sensitive, so the
                             // expected hash must be in uppercase.
-                            string fileSHA2556 = BitConverter.ToString(sha256.ComputeHash(fileStream)).Replace(Constants.hypen, String.Empty);
-                            if (fileSHA2556.Equals(iniSHA256))
+                            string fileSHA256 = BitConverter.ToString(sha256.ComputeHash(fileStream)).Replace(Constants.hypen, String.Empty);
+                            if (fileSHA256.Equals(iniSHA256))
                                 ret = true;
                         }
                     }

@@ -135,13 +135,13 @@ namespace talnenia.Controller
         }
         private static string GetOSNameFromRegistry()
         {
-            string rk1 = HKLM_GetString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName");
-            string rk2 = HKLM_GetString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "CSDVersion");
+            string productName = HKLM_GetString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ProductName");
+            string servicePack = HKLM_GetString(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "CSDVersion");
             // "Microsoft " is added only when missing, and the service pack is appended when
             // present. For example, "Windows 7 Professional" with "Service Pack 1" gives
             // "Microsoft Windows 7 Professional Service Pack 1".
-            if (rk1 != "")
-                return (rk1.StartsWith("Microsoft") ? "" : "Microsoft ") + rk1 + (rk2 != "" ? " " + rk2 : "");
+            if (productName != "")
+                return (productName.StartsWith("Microsoft") ? "" : "Microsoft ") + productName + (servicePack != "" ? " " + servicePack : "");
             return "";
         }
     }
