@@ -236,7 +236,7 @@ namespace SMCommon.SystemEvents
                 }
                 catch (Exception ex)
                 {
-                    int res = talnenia.Common.Logging.Log("SamplePingLANHosts - PingUtils_OnLANHostFound : Error while adding new ip Address" + ex.StackTrace, ex);
+                    talnenia.Common.Logging.Log("SamplePingLANHosts - PingUtils_OnLANHostFound : Error while adding new ip Address" + ex.StackTrace, ex);
                 }
             }
 

@@ -99,9 +99,6 @@ namespace talnenia.Common
 
         public static void RegisterEventSourceLibrary()
         {
-            // Computed here but not used in this method; AddEventSource computes the same path.
-            var messageSourceFilesLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Path.Combine(TalneniaFolderPaths.AppDataFolder, TaskSchedulerConstants.EventCvsFile));
-
             // Every source and the log are deleted first, so registration always starts from
             // scratch; failures here, such as a log that does not exist yet, are ignored.
             try

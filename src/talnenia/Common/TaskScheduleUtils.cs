@@ -46,7 +46,7 @@ namespace talnenia.Common
                     td.RegistrationInfo.Description = taskDesc;
                     td.RegistrationInfo.Author = CommonConstants.CompanyName;
 
-                    Trigger newTrigger = td.Triggers.Add(trigger);
+                    td.Triggers.Add(trigger);
 
                     td.Actions.Add(action);
 
@@ -77,7 +77,7 @@ namespace talnenia.Common
 
                     // All failures in scheduling are swallowed, so a caller can't tell whether
                     // registration succeeded.
-                    Task RegTask = ts.RootFolder.RegisterTaskDefinition(CommonConstants.TaskRoot  + taskName, td, TaskCreation.CreateOrUpdate, null, null, TaskLogonType.InteractiveToken, null);
+                    ts.RootFolder.RegisterTaskDefinition(CommonConstants.TaskRoot  + taskName, td, TaskCreation.CreateOrUpdate, null, null, TaskLogonType.InteractiveToken, null);
                 }
             }
             catch
